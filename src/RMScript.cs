@@ -27,7 +27,7 @@ public partial class RMScript : RandomMap
          return;
       }
 
-      string region = "Greek Inland";
+      region = "Greek Inland";
       
       
       Info("MAP DATA: scen:[" + scenarioFile + "]");
@@ -116,9 +116,7 @@ public partial class RMScript : RandomMap
       
       Player4SpawnWaveLoopArmy(600, new List<UnitDataSet>() {new UnitDataSet("Ba_Inf_Spearman", 1, 90)}, "200, 0, 300", 14, 50, 700,
          "barracks2");
-      // The loop interval here is 800 and upToDelay is 800, while the other royal guard loops use
-      // 25 and 1250.
-      Player4SpawnWaveLoopArmy(720, new List<UnitDataSet>() {new UnitDataSet("Ba_Inf_RoyalGuard", 1, 90)}, "200, 0, 300", 800, 50, 800,
+      Player4SpawnWaveLoopArmy(720, new List<UnitDataSet>() {new UnitDataSet("Ba_Inf_RoyalGuard", 1, 90)}, "200, 0, 300", 25, 50, 1250,
          "barracks2");
       
       Player4SpawnWaveLoopArmy(600, new List<UnitDataSet>() {new UnitDataSet("Ba_Inf_Spearman", 1, 90)}, "190, 0, 310", 14, 50, 700,
@@ -242,6 +240,9 @@ public partial class RMScript : RandomMap
       Sprawns();
    }
 
+   private string region;
+   private string _locQuestAreaC;
+   private string _locPlayer1;
    public Dictionary<string, TerrainData> terrainList = new Dictionary<string, TerrainData>();
    public Dictionary<TerrainPickerRegionType, AnimalCollective> animalList = new Dictionary<TerrainPickerRegionType, AnimalCollective>();
    private string m_PopupTextResourceBonus = "{61954}";
