@@ -139,7 +139,10 @@ public class RMScriptTests
          Assert.Equal(nPopChecks, map.Triggers.Count(t => t.Conditions.Any(c => c.StartsWith("PlayerPopulation(1, >=")) &&
             t.Effects[0].StartsWith("ModifyProtounit(" + p + ",")));
          Assert.Contains("ModifyProtounit(" + p + ", Ba_Bldg_Fortress, MaxHitpoints, 15000)", effects);
-         Assert.Equal(bIsLegendary ? 3 : 0, effects.Count(e => e == "ModifyProtounit(" + p + ", Ba_Bldg_Fortress, RangedDPS, 0.5)"));
+         // Legendary fortresses gain ranged DPS from age 2 on; age 1's change is 0 and gets no trigger.
+         Assert.Equal(new[] { 830, 831, 832 }.Take(bIsLegendary ? 3 : 0).Select(n => "TechStatus(" + p + ", " + n + ", 2)"),
+            map.Triggers.Where(t => t.Effects.Any(e => e.StartsWith("ModifyProtounit(" + p + ", Ba_Bldg_Fortress, RangedDPS")))
+            .Select(t => t.Conditions.Single()));
          Assert.Equal(bIsLegendary, effects.Contains("ModifyProtounit(" + p + ", Ba_Bldg_GuardTower, MaxHitpoints, 5000)"));
          Assert.Equal(bWallsToAge4, map.Triggers.Any(t => t.Name == "p" + p + "setWallsAndTowersToAge4"));
          Assert.Contains(map.Triggers, t => t.Name.StartsWith("CH_") && t.Conditions.Contains("GameTime(>=, " + nFirstUpgrade + ")") &&
