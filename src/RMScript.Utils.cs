@@ -120,7 +120,7 @@ public partial class RMScript
       UtilsCH_UpgradeTech(nPlayer, techLevel, 0, true);
    }
 
-   private void UtilsCH_UpgradeTech(int nPlayer, TechLevelSet techLevel, float nOffset, bool bActive)
+   private void UtilsCH_UpgradeTech(int nPlayer, TechLevelSet techLevel, int nOffset, bool bActive)
    {
       CreateTrigger("CH_" + m_CurrentCHTriggerIndex++, bActive);
       TriggerCondition_GameTime(">=", nOffset);
