@@ -32,6 +32,7 @@ public class RMScriptTests
       RMScript map = RunQuest();
       Assert.Equal(("Done.", 1.0f), (map.StatusText, map.StatusProgress));
       Assert.Equal(("Greek Inland", "quest.scx", true), (map.Terrain, map.Scenario, map.SkipBeautify));
+      Assert.Contains(map.Log, l => l.Text.EndsWith("region:[Greek Inland]"));
       Assert.Equal(new[] { ("Gr_Bldg_WallLong", "Ba_Bldg_WallLong"), ("Gr_Bldg_WallGate", "Ba_Bldg_WallGate"),
          ("NPC_Badari_Barracks", "StartBarracks"), ("Gr_Shp_CatTrireme", "CustomShip"), ("A01_Bldg_GuardTower", "CustomTower") },
          map.Replacements);
