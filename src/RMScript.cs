@@ -72,7 +72,7 @@ public partial class RMScript : RandomMap
       AddObjectReplacement("A01_Bldg_GuardTower","CustomTower");
    }
 
-   private void Player4SpawnWaveLoopArmy(float nDelay, List<UnitDataSet> unitData, string spawnlLoc, float loopInterval,
+   private void Player4SpawnWaveLoopArmy(float nDelay, List<UnitDataSet> unitData, string spawnLoc, float loopInterval,
       int upTo, float upToDelay, string barrack)
    {
       // Set up spawn trigger which watches players to spawn
@@ -82,7 +82,7 @@ public partial class RMScript : RandomMap
          // The loop keeps spawning only while the quest var for this barracks is still 0. The
          // T_barracksN trigger sets it to 1, which ends this wave.
          TriggerCondition_QuestVarCheck(barrack, "==", 0);
-      }, new List<string>() {spawnlLoc}, new List<string>() {_locPlayer1}, loopInterval);
+      }, new List<string>() {spawnLoc}, new List<string>() {_locPlayer1}, loopInterval);
    }
 
    private void Player2Attacks(string unitUsed, float nDelay, float waveInterval, int howMany, int maintainCount)
@@ -96,7 +96,7 @@ public partial class RMScript : RandomMap
          TriggerCondition_QuestVarCheck("questobjcomplete", "==", 0);
       }, waveInterval, _locQuestAreaC, null);
    }
-   private void Sprawns()
+   private void Spawns()
    {
       Player2Attacks("Ba_Inf_ShieldBearer", 60, 10, 1, 10);
       Player2Attacks("Ba_Arc_Bowman", 120, 20, 3, 10);
@@ -151,7 +151,7 @@ public partial class RMScript : RandomMap
 
       CommonMapSetup(isREPEAT, bIsELITE, IsLEGENDARY);
 
-      // These trigger strings must be set before Sprawns runs, because Player2Attacks and
+      // These trigger strings must be set before Spawns runs, because Player2Attacks and
       // Player4SpawnWaveLoopArmy read them when they build their triggers.
       _locQuestAreaC = UtilsAH_ConvertAreaToTriggerString("Quest_Area_C");
       _locPlayer1 = UtilsAH_ConvertAreaToTriggerString("Player1");
@@ -235,9 +235,9 @@ public partial class RMScript : RandomMap
       string dockUnit =  UtilsCH_GetPlayerCivUnitBySuffix(nHumanPlayerID, "Bldg_Dock");
       TriggerEffect_ForbidAndDisableUnit(nHumanPlayerID, dockUnit);
       
-      // Sprawns runs last because its triggers depend on the locations and quest vars set up
+      // Spawns runs last because its triggers depend on the locations and quest vars set up
       // above.
-      Sprawns();
+      Spawns();
    }
 
    private string region;
