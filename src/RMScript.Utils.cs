@@ -251,7 +251,7 @@ public partial class RMScript
       }
    }
 
-   private void UtilsAA_ConditionnalSpawnAIAttackLoop(float fDelay, int nPlayer, List<UnitDataSet> units, Action<int> conditions,
+   private void UtilsAA_ConditionalSpawnAIAttackLoop(float fDelay, int nPlayer, List<UnitDataSet> units, Action<int> conditions,
       float fWaveInterval, string spawnLoc, List<string> targetLocs)
    {
       string group = UtilsWA_CreateSpawnLoop(fDelay, nPlayer, units, conditions, fWaveInterval, new List<string>() {spawnLoc});

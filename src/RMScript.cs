@@ -87,7 +87,7 @@ public partial class RMScript : RandomMap
 
    private void Player2Attacks(string unitUsed, float nDelay, float waveInterval, int howMany, int maintainCount)
    {
-      UtilsAA_ConditionnalSpawnAIAttackLoop(nDelay, 2, new List<UnitDataSet>() {new UnitDataSet(unitUsed, howMany, maintainCount)}, (int triggerId) =>
+      UtilsAA_ConditionalSpawnAIAttackLoop(nDelay, 2, new List<UnitDataSet>() {new UnitDataSet(unitUsed, howMany, maintainCount)}, (int triggerId) =>
       {
          SwitchToTrigger(triggerId);
          // Player 2 attacks start only once every StartBarracks is gone, and they stop when the
