@@ -442,15 +442,10 @@ public partial class RMScript : RandomMap
                   nOffset3 = 15 * 60; // 15:00m
                }
                
-               var techLvl1 = new TechLevelSet(1);
-               var techLvl2 = new TechLevelSet(2);
-               var techLvl3 = new TechLevelSet(3);
-               var techLvl4 = new TechLevelSet(4);
-               
-               UtilsCH_UpgradeTech(p, techLvl1, nBaseOffset, true);
-               UtilsCH_UpgradeTech(p, techLvl2, nOffset1, true);
-               UtilsCH_UpgradeTech(p, techLvl3, nOffset2, true);
-               UtilsCH_UpgradeTech(p, techLvl4, nOffset3, true);
+               UtilsCH_UpgradeTech(p, new TechLevelSet(1), nBaseOffset, true);
+               UtilsCH_UpgradeTech(p, new TechLevelSet(2), nOffset1, true);
+               UtilsCH_UpgradeTech(p, new TechLevelSet(3), nOffset2, true);
+               UtilsCH_UpgradeTech(p, new TechLevelSet(4), nOffset3, true);
             }
          }
       }
@@ -483,8 +478,7 @@ public partial class RMScript : RandomMap
    {
       if (upgradeTech)
       {
-         var techLvl = new TechLevelSet(age);
-         UtilsCH_UpgradeTech(playerId, techLvl);
+         UtilsCH_UpgradeTech(playerId, new TechLevelSet(age));
       }
 
       // The tech upgrade still runs for an age below 1, but no forced age-up trigger is created.
